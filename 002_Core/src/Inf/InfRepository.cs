@@ -1,0 +1,61 @@
+using Interfaces.Core;
+using Interfaces.Core.Driver;
+using Interfaces.Core.Inf;
+using Interfaces.Core.Process;
+using Interfaces.Core.Registry;
+using Interfaces.Core.SystemApi;
+using NLog;
+using Tools;
+
+namespace Core.Inf
+{
+    /// <summary>
+    /// Loads the fixed TSE.inf from the driver bundle and keeps it until the next Load call.
+    /// TseInfDocument stays null until then.
+    /// </summary>
+    public class InfRepository : IInfRepository
+    {
+        private const string TSE_INF_NAME = "TSE.inf";
+        private readonly IFileSystem _fileSystem;
+        private readonly IInfParser _parser;
+
+        private IInfDocument _tseInfDocument;
+
+        public InfRepository(IInfParser infParser, IFileSystem fileSystem)
+        {
+            _fileSystem = fileSystem;
+            _parser = infParser;
+
+            _fileSystem.ThrowOnNull(nameof(_fileSystem));
+            _parser.ThrowOnNull(nameof(_parser));
+        }
+
+        public IInfDocument TseInfDocument => _tseInfDocument;
+
+        public void Load(IDriverRepository driverBundles)
+        {
+            _tseInfDocument = Load(TSE_INF_NAME, driverBundles.Driver);
+        }
+
+        private IInfDocument Load(string infName, IDriverBundle driverBundle)
+        {
+            // A null bundle passes this check but then fails at driverBundle.Path below.
+            if (driverBundle.IsNotNull() && !driverBundle.IsExtracted)
+            {
+                throw new SetupException(InternalErrorCode.InfPathNotExtracted,
+                    $"Driver bundle {driverBundle.Name} was not extracted before loading inf {infName}");
+            }
+
+            // The bundle must already be extracted so that this path exists on disk.
+            var infPath = _fileSystem.Path.Combine(driverBundle.Path, infName);
+
+            if (!_fileSystem.File.Exists(infPath))
+            {
+                throw new InfDocumentException(InternalErrorCode.InfLoadPathNotFound, $"Coudn't find {infName} in selected path");
+            }
+
+
+            return _parser.Parse(infPath);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Interfaces.Core.EmbeddedResource
+{
+    /// <summary>
+    /// Identifies an assembly resource by name.
+    /// </summary>
+    public interface IEmbeddedResource
+    {
+        string Name { get; }
+    }
+}
