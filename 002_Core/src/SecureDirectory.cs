@@ -41,7 +41,7 @@ namespace Core
             }
 		    catch (Exception ex)
 		    {
-			    throw new SetupException(InternalErrorCode.SecurityIssue, "Creating secure directory failed", ex);
+			    throw new SetupException(InternalErrorCode.SecureDirectory_CreatingSecureDirFailed, "Creating secure directory failed", ex);
 		    }
         }
 
@@ -73,7 +73,7 @@ namespace Core
             }
             catch (Exception ex)
             {
-                throw new SetupException(InternalErrorCode.SecurityIssue, "Creating secure directory failed", ex);
+                throw new SetupException(InternalErrorCode.SecureDirectory_CreatingTempDirFailed, "Creating secure directory failed", ex);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Core
             }
             catch (Exception ex)
             {
-                throw new SetupException(InternalErrorCode.SecurityIssue2, "Creating secure directory failed", ex);
+                throw new SetupException(InternalErrorCode.SecureDirectory_CreatingSecureDirFailed, "Creating secure directory failed", ex);
             }
         }
 

@@ -44,8 +44,8 @@ namespace Core
             catch (Exception ex)
             {
                 // Every failure, including one from CreateSecureFile, is wrapped again under
-                // SecurityIssue.
-                throw new SetupException(InternalErrorCode.SecurityIssue, "Creating secure file failed", ex);
+                // SecureFile_CreatingSecureFileFailed.
+                throw new SetupException(InternalErrorCode.SecureFile_CreatingSecureFileFailed, "Creating secure file failed", ex);
             }
         }
 
@@ -60,7 +60,7 @@ namespace Core
             }
             catch (Exception ex)
             {
-                throw new SetupException(InternalErrorCode.SecurityIssue3, "Creating secure file failed", ex);
+                throw new SetupException(InternalErrorCode.SecureFile_CreatingSecureFileFailed, "Creating secure file failed", ex);
             }
         }
 

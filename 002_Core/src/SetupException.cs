@@ -14,7 +14,7 @@ namespace Core
 
         public SetupException()
         {
-            InternalErrorCode = InternalErrorCode.None;
+            InternalErrorCode = InternalErrorCode.Unknown;
         }
 
         public SetupException(InternalErrorCode internalErrorCode, string message) : base(message)

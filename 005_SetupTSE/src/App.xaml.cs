@@ -250,6 +250,8 @@ namespace SetupTSE
 
 
                     var setupConfig = Scope.Resolve<ISetupConfig>();
+                    setupConfig.ConfiguredMode = _config.SetupMode;
+                    setupConfig.ExtractDriversRootPath = _config.ExtractDriversRootPath;
                     var setupModel = Scope.Resolve<ISetupModel>();
                     if (await setupModel.IsMinimalVersionConditionMet(setupConfig))
                     {

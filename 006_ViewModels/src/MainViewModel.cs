@@ -161,7 +161,7 @@ public class MainViewModel : NotifyPropertyChanged, IMainViewModel, IStepsSwitch
     {
         // Only a value equal to true opens the dialog, and any other value closes at once. For
         // example, SetupFailedViewModel sets it to false, so closing on that step exits straight
-        // away with WindowsError.Error. FinishSetupViewModel sets it to true, so the prompt is
+        // away with WindowsError.INSTALL_FAILURE. FinishSetupViewModel sets it to true, so the prompt is
         // shown first.
         if (CurrentStep.CloseReason.ShouldPromptOpened == true)
         {

@@ -199,7 +199,7 @@ namespace Core.Cim
             if (retValue != succeeded)
             {
                 // The code is written in hex, for example -1 appears as FFFFFFFF.
-                throw new SetupException(InternalErrorCode.SystemShutdownFailed, $"Invoking restart failed with code {retValue:X}");
+                throw new SetupException(InternalErrorCode.CimHelper_RestartFailed, $"Invoking restart failed with code {retValue:X}");
             }
         }
 
@@ -225,7 +225,7 @@ namespace Core.Cim
             }
 
             // Reached only after every attempt has thrown CimException.
-            throw new SetupException(InternalErrorCode.FailedToEnumerateAssembly, $"Failed to enumerate {className} classes");
+            throw new SetupException(InternalErrorCode.CimHelper_EnumerationFailed, $"Failed to enumerate {className} classes");
         }
 
         private CimSession CreateLocalSession()
@@ -240,7 +240,7 @@ namespace Core.Cim
             }
             catch (Exception e)
             {
-                throw new SetupException(InternalErrorCode.CimSessionCreationFailed, "Creating CIM session for localhost failed.", e);
+                throw new SetupException(InternalErrorCode.CimHelper_CreatingCimSessionFailed, "Creating CIM session for localhost failed.", e);
             }
         }
 

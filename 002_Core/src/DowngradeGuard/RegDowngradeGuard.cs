@@ -43,17 +43,17 @@ namespace Core.DowngradeGuard
                 // Only Major.Minor is written, e.g. 17.5; IsAllowed compares the installing
                 // version against that two-part value.
                 _regApi.SetValue(
-                    RegistryRootKeyName.HKEY_LOCAL_MACHINE,
+                    RegistryRootKeyName.LocalMachine,
                     _relativeRstRegKeyPath,
                     _downgradeVersionValueName,
                     $"{MIN_DOWNGRADE_VERSION.Major}.{MIN_DOWNGRADE_VERSION.Minor}",
-                    RegistryApiValueKind.ReqSZ);
+                    RegistryApiValueKind.String);
                 _regApi.SetValue(
-                    RegistryRootKeyName.HKEY_LOCAL_MACHINE,
+                    RegistryRootKeyName.LocalMachine,
                     _relativeRstRegKeyPath,
                     _downgradeRequiredFeatures,
                     0u,
-                    RegistryApiValueKind.Dword);
+                    RegistryApiValueKind.DWord);
             }
             catch (Exception e)
             {
@@ -74,7 +74,7 @@ namespace Core.DowngradeGuard
                 Version regVersion = null;
                 var regFeatures = DowngradeRequiredFeatures.None;
 
-                var versionString = _regApi.GetValue(RegistryRootKeyName.HKEY_LOCAL_MACHINE,
+                var versionString = _regApi.GetValue(RegistryRootKeyName.LocalMachine,
                     _relativeRstRegKeyPath,
                     _downgradeVersionValueName) as string;
                 if (versionString != null)
@@ -100,7 +100,7 @@ namespace Core.DowngradeGuard
                 // The raw registry value is converted to the enum's underlying type, so any DWORD
                 // bit pattern is accepted.
                 regFeatures = (DowngradeRequiredFeatures)Convert.ChangeType(
-                    _regApi.GetValue(RegistryRootKeyName.HKEY_LOCAL_MACHINE, _relativeRstRegKeyPath, _downgradeRequiredFeatures, DowngradeRequiredFeatures.None),
+                    _regApi.GetValue(RegistryRootKeyName.LocalMachine, _relativeRstRegKeyPath, _downgradeRequiredFeatures, DowngradeRequiredFeatures.None),
                     Enum.GetUnderlyingType(typeof(DowngradeRequiredFeatures)));
                 // Fails when the registry requires any bit this build does not provide; with
                 // PROVIDED_FEATURES None, any nonzero value blocks the install.

@@ -40,25 +40,25 @@ namespace Core.Driver
         {
             var error = (WindowsError)_nativeDriverInstaller.InstallDriver(infDocument.Path, forceOnDevice, out var rebootRequired);
 
-            if (error != WindowsError.Success)
+            if (error != WindowsError.SUCCESS)
             {
                 _logger.Warn($"Native Install Driver failed. ErrorCode: 0x{error:X}. Inf: {infDocument.Name}");
 
-                // ErrorNoMoreItems is treated as success because the same driver is already
+                // NO_MORE_ITEMS is treated as success because the same driver is already
                 // present; every other nonzero code aborts the install.
-                if (error == WindowsError.ErrorNoMoreItems)
+                if (error == WindowsError.NO_MORE_ITEMS)
                 {
                     _logger.Warn("Same driver is already installed. Ignoring installation return code.");
                 }
                 else
                 {
                     throw new DriverInstallerException(
-                        InternalErrorCode.DriverInstallerException_InstallFailed, 
+                        InternalErrorCode.DriverInstaller_DriverInstallFailed, 
                         $"Driver installation failed (0x{error:X}).");
                 }
             }
 
-            // With ErrorNoMoreItems this still returns whatever rebootRequired the native call
+            // With NO_MORE_ITEMS this still returns whatever rebootRequired the native call
             // produced.
             return rebootRequired;
         }

@@ -6,8 +6,8 @@ namespace Core.Driver
     using Interfaces.Core;
 
     /// <summary>
-    /// Thrown when native driver installation returns an error other than Success or
-    /// ErrorNoMoreItems.
+    /// Thrown when native driver installation returns an error other than SUCCESS or
+    /// NO_MORE_ITEMS.
     /// </summary>
     [Serializable]
     public class DriverInstallerException : SetupException

@@ -74,7 +74,7 @@ namespace Core.Driver
             if (driverPackage == null)
             {
                 throw new SetupException(
-                    InternalErrorCode.DriverRepository_ExtractionFailed,
+                    InternalErrorCode.DriverRepository_DriverExtractFailed,
                     "DriverPackage is null",
                     new ArgumentNullException(nameof(driverPackage)));
             }
@@ -101,7 +101,7 @@ namespace Core.Driver
             catch (Exception e)
             {
                 throw new SetupException(
-                    InternalErrorCode.DriverRepository_ExtractionFailed,
+                    InternalErrorCode.DriverRepository_DriverExtractFailed,
                     "Extracting file " + zipPath + " to " + unzippedDriversPath + " failed",
                     e);
             }
@@ -126,7 +126,7 @@ namespace Core.Driver
             if (driverPackage == null)
             {
                 throw new SetupException(
-                    InternalErrorCode.DriverRepository_ExtractionFailed, 
+                    InternalErrorCode.DriverRepository_DriverExtractFailed, 
                     "DriverPackage is null", 
                     new ArgumentNullException(nameof(driverPackage)));
             }
@@ -157,7 +157,7 @@ namespace Core.Driver
             catch (Exception e)
             {
                 throw new SetupException(
-                    InternalErrorCode.DriverRepository_ExtractionFailed,
+                    InternalErrorCode.DriverRepository_DriverExtractFailed,
                     "Extracting file " + zipPath + " to " + unzippedDriversPath + " failed",
                     e);
             }

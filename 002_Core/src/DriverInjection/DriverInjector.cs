@@ -70,7 +70,7 @@ namespace Core.DriverInjection
 
             _dismApi = dismApi;
             // DISM is initialized once per injector, with its log in the setup log folder.
-            _dismApi.Initialize(DismLogLevel.LevelErrorsWarnings, dismLogFullPath);
+            _dismApi.Initialize(DismLogLevel.LogErrorsWarnings, dismLogFullPath);
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Core.DriverInjection
             }
             catch (Exception e)
             {
-                throw new DriverInjectorException(InternalErrorCode.DriverInjectorException_InjectionFailed, "Driver injection failed", e);
+                throw new DriverInjectorException(InternalErrorCode.DriverInjector_DriverInjectionFailed, "Driver injection failed", e);
             }
 
             // Reached only on success, so a failed image never reports completion.
@@ -319,7 +319,7 @@ namespace Core.DriverInjection
             catch (Exception e)
             {
                 throw new DriverInjectorException(
-                    InternalErrorCode.DismApiException_CreatingSessionFailed, 
+                    InternalErrorCode.DriverInjector_CreatingDismSessionFailed, 
                     "Creating DISM session failed", 
                     e);
             }

@@ -50,14 +50,14 @@ namespace Core.EmbeddedResources
                 _logger.Error(@"Assembly.GetEntryAssembly failed - result is null");
 
                 throw new EmbeddedResourceExtractorException(
-                    InternalErrorCode.EmbeddedResource_ExtractionAssemblyNull,
+                    InternalErrorCode.EmbeddedResourceExtractor_UnableToGetEntryAssembly,
                     "Unable to get entry assembly.");
             }
 
             try
             {
                 // GetManifestResourceStream returns null for an unknown name; the null stream then
-                // fails on the copy and lands in the catch below, wrapped as ExtractionFailed.
+                // fails on the copy and lands in the catch below, wrapped as EmbeddedResourceExtractor_ExtractingEmbeddedResourceFailed.
                 using (Stream embeddedStream = _extractionAssembly.GetManifestResourceStream(resource.Name))
                 using (var outStream = new FileStream(filePath, FileMode.CreateNew))
                 {
@@ -67,7 +67,7 @@ namespace Core.EmbeddedResources
             catch (Exception e)
             {
                 throw new EmbeddedResourceExtractorException(
-                    InternalErrorCode.EmbeddedResource_ExtractionFailed,
+                    InternalErrorCode.EmbeddedResourceExtractor_ExtractingEmbeddedResourceFailed,
                     $"Extracting embedded resource: {resource.Name} to {filePath} failed.",
                     e);
             }
@@ -85,7 +85,7 @@ namespace Core.EmbeddedResources
                 _logger.Error(@"Assembly.GetEntryAssembly failed - result is null");
 
                 throw new EmbeddedResourceExtractorException(
-                    InternalErrorCode.EmbeddedResource_ExtractionAssemblyNull,
+                    InternalErrorCode.EmbeddedResourceExtractor_UnableToGetEntryAssembly,
                     "Unable to get entry assembly.");
             }
 
@@ -100,7 +100,7 @@ namespace Core.EmbeddedResources
             catch (Exception e)
             {
                 throw new EmbeddedResourceExtractorException(
-                    InternalErrorCode.EmbeddedResource_ExtractionFailed,
+                    InternalErrorCode.EmbeddedResourceExtractor_ExtractingEmbeddedResourceFailed,
                     $"Extracting embedded resource: {resource.Name} to {filePath} failed.",
                     e);
             }
@@ -108,7 +108,7 @@ namespace Core.EmbeddedResources
 
         /// <summary>
         /// Reads with StreamReader's default encoding detection; it has no null-assembly check, so
-        /// a missing entry assembly shows up as ExtractionFailed here.
+        /// a missing entry assembly shows up as EmbeddedResourceExtractor_ExtractingEmbeddedResourceFailed here.
         /// </summary>
         public async Task<string> ExtractToString(string resourceName)
         {
@@ -123,7 +123,7 @@ namespace Core.EmbeddedResources
             catch (Exception e)
             {
                 throw new EmbeddedResourceExtractorException(
-                    InternalErrorCode.EmbeddedResource_ExtractionFailed,
+                    InternalErrorCode.EmbeddedResourceExtractor_ExtractingEmbeddedResourceFailed,
                     $"Extracting embedded resource: {resourceName} to string in memory failed.",
                     e);
             }

@@ -65,7 +65,7 @@ namespace Core.Inf
             }
             catch (Exception e)
             {
-                throw new InfParserException(InternalErrorCode.InfFileReadFailed, "Reading the " + filePath + " file failed.", e);
+                throw new InfParserException(InternalErrorCode.InfParser_ReadingFileFailed, "Reading the " + filePath + " file failed.", e);
             }
 
             return Parse(fileText, filePath);
@@ -76,12 +76,12 @@ namespace Core.Inf
             // The IsNullOrWhiteSpace check alone covers null, empty and blank text.
             if (string.IsNullOrEmpty(text) || string.IsNullOrWhiteSpace(text))
             {
-                throw new InfParserException(InternalErrorCode.InfFileProvidedDataIsEmpty, "Text to parse is null or empty", new ArgumentNullException(nameof(text)));
+                throw new InfParserException(InternalErrorCode.InfParser_TextToParseNullOrEmpty, "Text to parse is null or empty", new ArgumentNullException(nameof(text)));
             }
 
             if (filePath.IsNull())
             {
-                throw new InfParserException(InternalErrorCode.InfProvidedPathIsNull, "Provided inf file path is null.");
+                throw new InfParserException(InternalErrorCode.InfParser_ArgumentIsNull, "Provided inf file path is null.");
             }
 
 
@@ -138,14 +138,14 @@ namespace Core.Inf
         }
 
         /// <summary>
-        /// Like TryGetSection, but throws InfFileSectionNotFound when the section is absent.
+        /// Like TryGetSection, but throws InfParser_SectionNotFound when the section is absent.
         /// </summary>
         private IEnumerable<string> GetSection(IDictionary<string, IEnumerable<string>> infSections, string sectionName)
         {
             IEnumerable<string> sectionLines;
             if (!TryGetSection(infSections, sectionName, out sectionLines))
             {
-                throw new InfParserException(InternalErrorCode.InfFileSectionNotFound, "Section " + sectionName + " not found");
+                throw new InfParserException(InternalErrorCode.InfParser_SectionNotFound, "Section " + sectionName + " not found");
             }
 
             return sectionLines;
@@ -157,7 +157,7 @@ namespace Core.Inf
 
             if (string.IsNullOrEmpty(sectionName))
             {
-                throw new InfParserException(InternalErrorCode.InfFileSectionNameEmpty, "Section name is null or empty", new ArgumentNullException(nameof(sectionName)));
+                throw new InfParserException(InternalErrorCode.InfParser_SectionNameNullOrEmpty, "Section name is null or empty", new ArgumentNullException(nameof(sectionName)));
             }
 
             // An exact name match or a "name." prefix both count. Dictionary order decides which
@@ -203,7 +203,7 @@ namespace Core.Inf
         {
             if (string.IsNullOrEmpty(driverVerLine))
             {
-                throw new InfParserException(InternalErrorCode.InfFileDriversVersionLineIsEmpty, "Driver version line is null or empty", new ArgumentNullException(nameof(driverVerLine)));
+                throw new InfParserException(InternalErrorCode.InfParser_DriverVersionLineNullOrEmpty, "Driver version line is null or empty", new ArgumentNullException(nameof(driverVerLine)));
             }
 
             var match = Regex.Match(driverVerLine, DriverVerRegexPattern);
@@ -216,19 +216,19 @@ namespace Core.Inf
                 }
                 catch (Exception e)
                 {
-                    throw new InfParserException(InternalErrorCode.InfFileDriverVersionDateParseFailed, "Driver version date parse failed!", e);
+                    throw new InfParserException(InternalErrorCode.InfParser_DriverVersionDateParseFailed, "Driver version date parse failed!", e);
                 }
 
                 return date;
             }
-            throw new InfParserException(InternalErrorCode.InfFileDriverVersionDateParseFailed, "Driver version date parse failed!");
+            throw new InfParserException(InternalErrorCode.InfParser_DriverVersionDateParseFailed, "Driver version date parse failed!");
         }
 
         private Version ParseDriverVersion(string driverVerLine)
         {
             if (string.IsNullOrEmpty(driverVerLine))
             {
-                throw new InfParserException(InternalErrorCode.InfFileDriversVersionLineIsEmpty, "Driver version line is null or empty", new ArgumentNullException(nameof(driverVerLine)));
+                throw new InfParserException(InternalErrorCode.InfParser_DriverVersionLineNullOrEmpty, "Driver version line is null or empty", new ArgumentNullException(nameof(driverVerLine)));
             }
 
             var match = Regex.Match(driverVerLine, DriverVerRegexPattern);
@@ -242,13 +242,13 @@ namespace Core.Inf
                 }
                 catch (Exception e)
                 {
-                    throw new InfParserException(InternalErrorCode.InfFileDriverVersionParseFailed, "Driver version parse failed!", e);
+                    throw new InfParserException(InternalErrorCode.InfParser_DriverVersionParseFailed, "Driver version parse failed!", e);
                 }
 
                 return version;
             }
 
-            throw new InfParserException(InternalErrorCode.InfFileDriverVersionParseFailed, "Driver version parse failed!");
+            throw new InfParserException(InternalErrorCode.InfParser_DriverVersionParseFailed, "Driver version parse failed!");
         }
 
         private string ParseClassName(IEnumerable<string> versionLines)
@@ -266,7 +266,7 @@ namespace Core.Inf
                 }
             }
 
-            throw new InfParserException(InternalErrorCode.InfFileClassEntryParseFailed, "Failed to match device class entry in Version section");
+            throw new InfParserException(InternalErrorCode.InfParser_DeviceClassEntryNotFound, "Failed to match device class entry in Version section");
         }
 
         /// <summary>
@@ -334,7 +334,7 @@ namespace Core.Inf
         {
             if (string.IsNullOrEmpty(manufaturerSectionLine))
             {
-                throw new InfParserException(InternalErrorCode.InfFileManufacturerSectionLineIsEmpty, "Manufacturer section line is null or empty", new ArgumentNullException(nameof(manufaturerSectionLine)));
+                throw new InfParserException(InternalErrorCode.InfParser_ManufacturerSectionLineNullOrEmpty, "Manufacturer section line is null or empty", new ArgumentNullException(nameof(manufaturerSectionLine)));
             }
 
             var modelSectionNameMatch = Regex.Match(manufaturerSectionLine,
@@ -344,7 +344,7 @@ namespace Core.Inf
             if (modelSectionNameMatch.Success)
             {
                 // An unmatched line yields an empty name, which then makes TryGetSection throw
-                // InfFileSectionNameEmpty.
+                // InfParser_SectionNameNullOrEmpty.
                 sectionName = $"{modelSectionNameMatch.Groups[1]}";
             }
 
@@ -410,7 +410,7 @@ namespace Core.Inf
                     return IOPath.Combine(infDir, fileName);
                 }
             }
-            throw new InfParserException(InternalErrorCode.InfFileCatalogFileEntryParseFailed, "Could not parse catalog file entry.");
+            throw new InfParserException(InternalErrorCode.InfParser_CatalogFileEntryNotFound, "Could not parse catalog file entry.");
         }
     }
 }

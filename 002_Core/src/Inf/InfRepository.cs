@@ -1,8 +1,6 @@
 using Interfaces.Core;
 using Interfaces.Core.Driver;
 using Interfaces.Core.Inf;
-using Interfaces.Core.Process;
-using Interfaces.Core.Registry;
 using Interfaces.Core.SystemApi;
 using NLog;
 using Tools;
@@ -42,7 +40,7 @@ namespace Core.Inf
             // A null bundle passes this check but then fails at driverBundle.Path below.
             if (driverBundle.IsNotNull() && !driverBundle.IsExtracted)
             {
-                throw new SetupException(InternalErrorCode.InfPathNotExtracted,
+                throw new SetupException(InternalErrorCode.Setup_DriverNotExtracted,
                     $"Driver bundle {driverBundle.Name} was not extracted before loading inf {infName}");
             }
 
@@ -51,7 +49,7 @@ namespace Core.Inf
 
             if (!_fileSystem.File.Exists(infPath))
             {
-                throw new InfDocumentException(InternalErrorCode.InfLoadPathNotFound, $"Coudn't find {infName} in selected path");
+                throw new InfDocumentException(InternalErrorCode.InfDocument_InfNotExist, $"Coudn't find {infName} in selected path");
             }
 
 

@@ -9,7 +9,7 @@ namespace Core.Inf
     {
         /// <summary>
         /// Matches "nt[arch][.major[.minor[.product[.suite[.build]]]]]". For example
-        /// "NTamd64.10.0...19041" sets AMD64, major 10, minor 0 and build 19041, leaving the empty
+        /// "NTamd64.10.0...19041" sets amd64, major 10, minor 0 and build 19041, leaving the empty
         /// fields unset.
         /// </summary>
         private static Regex _osVerRegex = new Regex("nt(?<arch>[^.]+)?(.(?<major>[^.]*)(.(?<minor>[^.]*)(.(?<product>[^.]*)(.(?<suite>[^.]*)(.(?<buildnumber>[^.]*))?)?)?)?)?", RegexOptions.IgnoreCase);
@@ -19,7 +19,7 @@ namespace Core.Inf
             var match = _osVerRegex.Match(sourceString);
             if (!match.Success)
             {
-                throw new InfParserException(InternalErrorCode.InvalidInfTargetOsString,
+                throw new InfParserException(InternalErrorCode.InfParser_TargetOsVersionNotRecognized,
                     $"Failed to match inf target os version. Input was: {sourceString}");
             }
 
@@ -32,19 +32,19 @@ namespace Core.Inf
                         Architecture = InfTargetOsArch.x86;
                         break;
                     case "ia64":
-                        Architecture = InfTargetOsArch.IA64;
+                        Architecture = InfTargetOsArch.ia64;
                         break;
                     case "amd64":
-                        Architecture = InfTargetOsArch.AMD64;
+                        Architecture = InfTargetOsArch.amd64;
                         break;
                     case "arm":
-                        Architecture = InfTargetOsArch.ARM;
+                        Architecture = InfTargetOsArch.arm;
                         break;
                     case "arm64":
-                        Architecture = InfTargetOsArch.ARM64;
+                        Architecture = InfTargetOsArch.arm64;
                         break;
                     default:
-                        throw new InfParserException(InternalErrorCode.InvalidInfTargetOsString,
+                        throw new InfParserException(InternalErrorCode.InfParser_TargetOsVersionNotRecognized,
                             $"Failed to match inf architecture. Input was: {sourceString}");
                 }
             }
@@ -70,7 +70,7 @@ namespace Core.Inf
             }
             catch (FormatException e)
             {
-                throw new InfParserException(InternalErrorCode.InvalidInfTargetOsString,
+                throw new InfParserException(InternalErrorCode.InfParser_TargetOsVersionNotRecognized,
                     $"Failed to parse part of target version string. Input was: {sourceString}", e);
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Interfaces.Core;
-using Interfaces.Core.Cpu;
 using Interfaces.Core.Hardware;
 using Interfaces.Core.Inf;
 using Interfaces.Core.Platform;
@@ -43,7 +42,7 @@ namespace Core.Platform
                 {
                     // DetectPlatformConfigurationAsync must have run first; reading this before
                     // then throws.
-                    throw new SetupException(InternalErrorCode.PlatformConfigurationNotSupported, "Version change not evaluated");
+                    throw new SetupException(InternalErrorCode.Setup_PlatformSupportNotEvaluated, "Version change not evaluated");
                 }
 
                 return _isPlatformSupported.Value;
@@ -56,7 +55,7 @@ namespace Core.Platform
             {
                 if (_baseDriverVersionChange.IsNull())
                 {
-                    // The returned task is not awaited. The NotDetected value set synchronously at
+                    // The returned task is not awaited. The Unknown value set synchronously at
                     // the start of SetVersionChange is what gets read unless the device check
                     // finishes synchronously.
                     SetVersionChange();
@@ -77,8 +76,8 @@ namespace Core.Platform
 
         private async Task SetVersionChange()
         {
-            // Gives NotDetected until the comparison finishes, and keeps it if the lookup throws.
-            _baseDriverVersionChange = VersionChange.NotDetected;
+            // Gives Unknown until the comparison finishes, and keeps it if the lookup throws.
+            _baseDriverVersionChange = VersionChange.Unknown;
 
             // Only the first matched device is compared.
             IDevice device = (await _hardwareChecker.GetMatchedDevicesAsync(_infRepository.TseInfDocument.DeviceIds))
@@ -89,7 +88,7 @@ namespace Core.Platform
 
         private VersionChange CompareDeviceAndInfVersions(IInfDocument infDocument, IDevice device)
         {
-            // A device whose driver is not Intel's, or that has no driver, counts as SameAsInf, so
+            // A device whose driver is not Intel's, or that has no driver, counts as Clean, so
             // no version change is reported for it.
             if (device.IsNotNull())
                 if (device.HasDriver && device.Driver.IsIntel)
@@ -97,26 +96,26 @@ namespace Core.Platform
                     if (infDocument.DriverVersion < device.Driver.Version)
                     {
                         //inf versions is OLDER than current driver
-                        return VersionChange.Downgraded;
+                        return VersionChange.Downgrade;
                     }
                     else if (infDocument.DriverVersion > device.Driver.Version)
                     {
                         //inf versions is NEWER than current driver
-                        return VersionChange.Upgraded;
+                        return VersionChange.Upgrade;
                     }
                     else
                     {
                         //inf version is SAME as current driver
-                        return VersionChange.SameAsInf;
+                        return VersionChange.Clean;
                     }
                 }
                 else
                 {
-                    return VersionChange.SameAsInf;
+                    return VersionChange.Clean;
                 }
             else
             {
-                return VersionChange.NotDetected;
+                return VersionChange.Unknown;
             }
         }
     }

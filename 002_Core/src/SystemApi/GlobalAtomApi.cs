@@ -38,7 +38,7 @@ namespace Core.SystemApi
             if (atom == 0)
             {
                 int win32Error = Marshal.GetLastWin32Error();
-                throw new SystemApiException(InternalErrorCode.Win32ApiReturnedAnError,
+                throw new SystemApiException(InternalErrorCode.SystemApi_UnexpectedErrorCodeReturned,
                     $"Global add atom failed. Win32 error: {win32Error}");
             }
             _logger.Info($"Set global atom {name}");
@@ -61,7 +61,7 @@ namespace Core.SystemApi
                     return null;
                 }
                 
-                throw new SystemApiException(InternalErrorCode.Win32ApiReturnedAnError,
+                throw new SystemApiException(InternalErrorCode.SystemApi_UnexpectedErrorCodeReturned,
                     $"Global find atom failed. Win32 error: {win32Error}");
             }
             _logger.Info($"Global atom {name} found");

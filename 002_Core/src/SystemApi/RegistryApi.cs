@@ -28,7 +28,7 @@ namespace Core.SystemApi
             {
                 // valueKind is handed to RegistryKey.SetValue unchanged, so the enum values must
                 // match RegistryValueKind.
-                key.SetValue(valueName, value, valueKind);
+                key.SetValue(valueName, value, (RegistryValueKind)valueKind);
             }
         }
 
@@ -49,8 +49,8 @@ namespace Core.SystemApi
                 case RegistryRootKeyName.CurrentConfig:
                     return Registry.CurrentConfig;
                 default:
-                    // Unknown enum values are reported with InvalidArgument.
-                    throw new SystemApiException(InternalErrorCode.InvalidArgument, $"RegistryApi: unexpected root key name {rootName}");
+                    // Unknown enum values are reported with SystemApi_UnexpectedEnumValue.
+                    throw new SystemApiException(InternalErrorCode.SystemApi_UnexpectedEnumValue, $"RegistryApi: unexpected root key name {rootName}");
             }
         }
     }

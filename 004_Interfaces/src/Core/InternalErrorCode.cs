@@ -118,6 +118,12 @@ namespace Interfaces.Core
         /// The only warning code; a failed injection does not fail the whole setup.
         /// </summary>
         [Warning("DriverInjectionFailedDataTemplate")]
-        SetupProcedure_DriverInjectionFailed
+        SetupProcedure_DriverInjectionFailed,
+
+        Setup_ScriptParsingError,
+
+        Setup_ScriptParsingContextError,
+
+        Setup_ScriptParsingGuidError
     }
 }

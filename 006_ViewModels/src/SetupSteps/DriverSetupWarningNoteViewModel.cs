@@ -38,6 +38,22 @@ public class DriverSetupWarningNoteViewModel : StepViewModelBase, ISetupStepView
     /// </summary>
     private readonly ISetupConfig _setupConfig;
 
+    /// <summary>
+    /// Constructor for DriverSetupWarningNoteViewModel
+    /// </summary>
+    /// <param name="setupModel">Setup model for triggering install proccess</param>
+    /// <param name="router">Wizard router beeing source of steps</param>
+    /// <param name="setupConfig">Setup config for triggering install proccess</param>
+    public DriverSetupWarningNoteViewModel(ISetupModel setupModel, IWizardRouter router, ISetupConfig setupConfig)
+    {
+        _setupModel = setupModel;
+        _router = router;
+        _setupConfig = setupConfig;
+        NextCommand = new RelayCommand(Next);
+        BackCommand = new RelayCommand(Back);
+        CancelCommand = new RelayCommand(router.Close);
+    }
+
     /// <inheritdoc/>
     public string DataTemplate => _dataTemplate;
 

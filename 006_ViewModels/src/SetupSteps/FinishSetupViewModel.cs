@@ -1,9 +1,9 @@
 /*
  * Final step after an install that needs a system restart. While this step is shown, closing the
  * wizard prompts first, using the restart-prompt resource key, and exits with
- * ReOpenAfterSetupWasNeeded. Restart asks the system API to reboot. If that fails, the wizard
+ * SUCCESS_REBOOT_REQUIRED. Restart asks the system API to reboot. If that fails, the wizard
  * moves to the restart-failed step. Otherwise the close reason switches to closing at once with
- * ReOpenAfterSystemRestart, and the router closes the wizard.
+ * SUCCESS_REBOOT_INITIATED, and the router closes the wizard.
  */
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
@@ -41,7 +41,7 @@ public class FinishSetupViewModel : StepViewModelBase, ISetupStepViewModel
         this.CloseReason.CloseInformationKey = _closeWarningResourceKey;
         // Default exit code for a close without restarting, which Restart replaces only when the
         // reboot request succeeds.
-        this.CloseReason.CloseRetCode = WindowsError.ReOpenAfterSetupWasNeeded;
+        this.CloseReason.CloseRetCode = WindowsError.SUCCESS_REBOOT_REQUIRED;
         this.CloseReason.ShouldPromptOpened = true;
         this.RestartCommand = new RelayCommand(this.Restart);
     }
@@ -69,9 +69,9 @@ public class FinishSetupViewModel : StepViewModelBase, ISetupStepViewModel
         {
             // These values are changed before Close, so any close that reads this step's
             // CloseReason from now on closes without a prompt and returns
-            // ReOpenAfterSystemRestart.
+            // SUCCESS_REBOOT_INITIATED.
             this.CloseReason.ShouldPromptOpened = false;
-            this.CloseReason.CloseRetCode = WindowsError.ReOpenAfterSystemRestart;
+            this.CloseReason.CloseRetCode = WindowsError.SUCCESS_REBOOT_INITIATED;
             _router.Close();
         }
     }

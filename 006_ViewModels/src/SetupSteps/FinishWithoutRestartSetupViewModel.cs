@@ -20,6 +20,16 @@ public class FinishWithoutRestartSetupViewModel : StepViewModelBase, ISetupStepV
     private const string _dataTemplate = "FinishWithoutRestartDataTemplate";
     private readonly IWizardRouter _router;
 
+    /// <summary>
+    /// Constructor for FinishWithoutRestartSetupViewModel
+    /// </summary>
+    /// <param name="router">Wizard router which closes the wizard</param>
+    public FinishWithoutRestartSetupViewModel(IWizardRouter router)
+    {
+        _router = router;
+        OkCommand = new RelayCommand(router.Close);
+    }
+
     /// <inheritdoc/>
     public string DataTemplate => _dataTemplate;
 

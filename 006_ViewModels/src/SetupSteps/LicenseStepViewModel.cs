@@ -13,6 +13,7 @@ using Interfaces.Core;
 using Interfaces.Core.Platform;
 using Interfaces.Core.SystemApi;
 using Interfaces.ViewModels;
+using ViewModels.Base;
 
 namespace ViewModels.SetupSteps;
 
@@ -50,6 +51,24 @@ public class LicenseStepViewModel : StepViewModelBase, ISetupStepViewModel
     /// leave this step going forward.
     /// </summary>
     private readonly IPlatformConfiguration _platformConfiguration;
+
+    /// <summary>
+    /// Constructor for LicenseStepViewModel
+    /// </summary>
+    /// <param name="router">Wizard router beeing source of steps</param>
+    /// <param name="setupConfig">Setup config which receives the setup mode</param>
+    /// <param name="platformConfiguration">Platform configuration deciding if setup may go on</param>
+    /// <param name="licenseLoader">License loader which has loaded the license before the wizard opened</param>
+    public LicenseStepViewModel(IWizardRouter router, ISetupConfig setupConfig, IPlatformConfiguration platformConfiguration, ILicenseLoader licenseLoader)
+    {
+        _router = router;
+        _setupConfig = setupConfig;
+        _platformConfiguration = platformConfiguration;
+        LicenseContent = licenseLoader.LicenseContent;
+        CancelCommand = new RelayCommand(router.Close);
+        NextCommand = new RelayCommand(Next);
+        BackCommand = new RelayCommand(Back);
+    }
 
     /// <inheritdoc/>
     public string DataTemplate => _dataTemplate;
@@ -120,7 +139,7 @@ public class LicenseStepViewModel : StepViewModelBase, ISetupStepViewModel
         {
             // The mode is written before routing, so it is already set in this config object when
             // the install later runs from the warning step.
-            _setupConfig.ConfiguredMode = SetupMode.Driver;
+            _setupConfig.ConfiguredMode = SetupMode.InstallDriver;
             _router.MoveToStep(_router.DriverSetupWarningNoteViewModel);
         }
     }

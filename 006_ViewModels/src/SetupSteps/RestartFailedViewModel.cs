@@ -1,7 +1,7 @@
 /*
  * Shown when the system restart could not be started. It offers only Quit, which closes through
  * the router. Its close reason makes any close happen without a prompt and return
- * ReOpenAfterSetupWasNeeded.
+ * SUCCESS_REBOOT_REQUIRED.
  */
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
@@ -40,7 +40,7 @@ public class RestartFailedViewModel : StepViewModelBase, ISetupStepViewModel
         this.CloseReason.ShouldPromptOpened = false;
         // This is the code FinishSetupViewModel uses when closed without restarting, since no
         // restart happened here either.
-        this.CloseReason.CloseRetCode = WindowsError.ReOpenAfterSetupWasNeeded;
+        this.CloseReason.CloseRetCode = WindowsError.SUCCESS_REBOOT_REQUIRED;
     }
 
     /// <summary>

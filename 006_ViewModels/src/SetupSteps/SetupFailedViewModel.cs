@@ -1,7 +1,7 @@
 /*
  * Reports that setup failed, listing the given error messages and the log file path, and lets the
  * user quit. Its CloseReason is fixed at construction. Closing through the main view model
- * therefore ends at once with WindowsError.Error, while Quit calls the callback given to the
+ * therefore ends at once with WindowsError.INSTALL_FAILURE, while Quit calls the callback given to the
  * constructor instead.
  */
 using System;
@@ -41,7 +41,7 @@ public class SetupFailedViewModel : StepViewModelBase, ISetupStepViewModel
     {
         logger.ThrowOnNull(nameof(logger));
         _logger = logger;
-        CloseReason.CloseRetCode = WindowsError.Error;
+        CloseReason.CloseRetCode = WindowsError.INSTALL_FAILURE;
         // False makes MainViewModel close immediately instead of opening the confirmation dialog.
         CloseReason.ShouldPromptOpened = false;
         // The sequence is stored by reference and not copied, so a lazily built sequence is
