@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using Autofac;
 using Core.EmbeddedResources;
@@ -104,6 +105,26 @@ namespace SetupTSE.Tests
 
                 warning.CancelCommand.Execute(null);
                 Assert.Equal(1, router.CloseCalls);
+            }
+        }
+
+        [Fact]
+        public async Task LicenceLoadsForTheTagsThatTheLoaderPicksWithoutChecking()
+        {
+            var uiCulture = CultureInfo.CurrentUICulture;
+            try
+            {
+                foreach (var name in new[] { "zh-CN", "zh-TW", "nb-NO" })
+                {
+                    CultureInfo.CurrentUICulture = new CultureInfo(name);
+                    var licenseLoader = new LicenseLoader(new EmbeddedResourceExtractor(LogManager.GetCurrentClassLogger(), typeof(PackageVersions).Assembly));
+                    await licenseLoader.LoadLicenseAsync();
+                    Assert.Contains("placeholder licence", licenseLoader.LicenseContent);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentUICulture = uiCulture;
             }
         }
 
