@@ -6,8 +6,8 @@ using NLog;
 namespace Core
 {
     /// <summary>
-    /// The pending-reboot flag is kept as a global atom. It is never cleared here and lasts only
-    /// until the system restarts.
+    /// The pending-reboot flag is kept as a global atom. Assigning false deletes it; otherwise it
+    /// lasts until the system restarts.
     /// </summary>
     public class RebootPendingApi : IRebootPendingApi
     {
@@ -24,8 +24,17 @@ namespace Core
         public bool IsRebootPending
         {
             get => CheckIfAtomExists();
-            // Any assigned value, even false, sets the atom.
-            set => SetAtom();
+            set
+            {
+                if (value)
+                {
+                    SetAtom();
+                }
+                else
+                {
+                    _globalAtomApi.DeleteAtom(guid);
+                }
+            }
         }
 
         private void SetAtom()

@@ -38,6 +38,12 @@ namespace SetupTSE.Tests
             Assert.Null(doc.TargetOsVersion.ProductType);
         }
 
+        [Fact]
+        public void ReadsADriverVersionWithMultiDigitComponents()
+        {
+            Assert.Equal(new System.Version(10, 5, 12, 1047), Parse(Inf.Replace("1.5.1.1047", "10.5.12.1047")).DriverVersion);
+        }
+
         [Theory]
         [InlineData(" \r\n", null, null, InternalErrorCode.InfParser_TextToParseNullOrEmpty)]
         [InlineData(null, "[Manufacturer]", "[Other]", InternalErrorCode.InfParser_SectionNotFound)]

@@ -138,25 +138,34 @@ namespace Core.DriverInjection
 
             var cumulatedProgress = new CumulatedProgress(progress, totalSteps);
 
-            foreach (var partition in partitionsContainingRecoveryImage)
+            try
             {
-                // Dispose runs even when injection throws, so a temporary drive letter is always
-                // released.
-                using (partition)
+                foreach (var partition in partitionsContainingRecoveryImage)
                 {
-                    _logger.Info("Injection initiated to partition: " + partition.DiskId);
-                    var partitionReImagePath = _fileSystem.Path.Combine($@"{partition.DriveLetter}:\", WinReFilePath);
-                    // A fresh secure directory is created for each image so every mount starts
-                    // from a protected, empty folder.
-                    using (var mountPath = _secureDirectoryCreator(_recoveryImageMountPath))
+                    // Dispose runs even when injection throws, so a temporary drive letter is always
+                    // released.
+                    using (partition)
                     {
-                        await InjectDriverToImageAsync(
-                            partitionReImagePath,
-                            mountPath.SecurePath,
-                            driversPaths,
-                            cumulatedProgress.GetStepProgress());
+                        _logger.Info("Injection initiated to partition: " + partition.DiskId);
+                        var partitionReImagePath = _fileSystem.Path.Combine($@"{partition.DriveLetter}:\", WinReFilePath);
+                        // A fresh secure directory is created for each image so every mount starts
+                        // from a protected, empty folder.
+                        using (var mountPath = _secureDirectoryCreator(_recoveryImageMountPath))
+                        {
+                            await InjectDriverToImageAsync(
+                                partitionReImagePath,
+                                mountPath.SecurePath,
+                                driversPaths,
+                                cumulatedProgress.GetStepProgress());
+                        }
                     }
                 }
+            }
+            finally
+            {
+                // A failed injection skips the partitions after it; their wrappers are disposed
+                // here, so their temporary drive letters are released too.
+                partitionsContainingRecoveryImage.ForEach(p => p.Dispose());
             }
 
             if (imageInSystemDirectoryExists)
@@ -309,9 +318,17 @@ namespace Core.DriverInjection
                 await Task.Run(() => _dismApi.MountImage(imagePath, mountPath, 1, Callback));
                 _logger.Info($"Image {imagePath} mounted in: {mountPath}");
 
-                // If opening the session fails, the image stays mounted until the next run's
-                // pre-unmount clears it.
-                var session = await Task.Run(() => _dismApi.OpenSession(mountPath));
+                // If opening the session fails, the image is unmounted again, discarding it.
+                IDismSession session;
+                try
+                {
+                    session = await Task.Run(() => _dismApi.OpenSession(mountPath));
+                }
+                catch
+                {
+                    await Task.Run(() => _dismApi.UnmountImage(mountPath, false));
+                    throw;
+                }
                 _logger.Info("DISM session opened");
 
                 return session;

@@ -33,8 +33,8 @@ namespace Core.DriverInjection
             // removal in Dispose.
             DriveLetter = _cimHelper.GetPartitionLetter(_instance, out driveLetterToRemove);
             // Lower-cased because FromTypeGuid compares against lower-case GUID strings; a missing
-            // GptType value throws here.
-            var partitionTypeString = _instance.CimInstanceProperties.GetPropertyValueAs<string>("GptType").ToLower();
+            // GptType value, as on an MBR disk, maps to Other.
+            var partitionTypeString = (_instance.CimInstanceProperties.GetPropertyValueAs<string>("GptType") ?? string.Empty).ToLower();
             this.PartitionType = PartitionTypeConverter.FromTypeGuid(partitionTypeString);
 
             _logger.Info($"Partition drive letter: {DriveLetter} (to remove:{driveLetterToRemove})");
@@ -51,6 +51,8 @@ namespace Core.DriverInjection
             // A '\0' letter means none was assigned, so there is nothing to remove.
             if (driveLetterToRemove && this.DriveLetter != '\0')
             {
+                // Cleared first, so disposing again removes nothing twice.
+                driveLetterToRemove = false;
                 if (_cimHelper.RemoveDriveLetter(_instance, this.DriveLetter))
                 {
                     _logger.Info($"Driver letter: {DriveLetter} removed");

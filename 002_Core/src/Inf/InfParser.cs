@@ -26,9 +26,9 @@ namespace Core.Inf
         private const string DeviceIdPattern = "\\S*\\s*=\\s*[^,]*,\\s*([^\\s,]*)";
         /// <summary>
         /// Group 1 is the date text and group 2 is the dotted version. The version needs at least
-        /// one dot, and a single digit before each dot except the last.
+        /// one dot, and each component may have several digits.
         /// </summary>
-        private const string DriverVerRegexPattern = "\\s*DriverVer\\s*=\\s*(\\S+),((?:\\d\\.)+\\d+)";
+        private const string DriverVerRegexPattern = "\\s*DriverVer\\s*=\\s*(\\S+),((?:\\d+\\.)+\\d+)";
         private const string DriverVersionEntryName = "DriverVer";
         private const string ManufacturerSectionName = "Manufacturer";
         /// <summary>
@@ -166,8 +166,8 @@ namespace Core.Inf
                                               || p.Key.StartsWith(sectionName + ".", StringComparison.InvariantCultureIgnoreCase));
 
             // The default KeyValuePair has a null Key, which is how "not found" is detected here.
-            // The "" key for lines before the first header is never matched, because empty names
-            // were rejected above.
+            // The "" key of a text without headers is never matched, because empty names were
+            // rejected above.
             if (section.Key == null)
             {
                 return false;
@@ -291,7 +291,7 @@ namespace Core.Inf
 
         /// <summary>
         /// Groups non-blank, non-comment lines under the latest [header]. Lines before the first
-        /// header go under the "" key.
+        /// header are dropped, unless there is no header at all.
         /// </summary>
         private IDictionary<string, IEnumerable<string>> ParseInfSections(string text)
         {
@@ -312,8 +312,9 @@ namespace Core.Inf
                     if (!string.IsNullOrEmpty(currentSection))
                     {
                         dict.Add(currentSection, new List<string>(currentSectionLines));
-                        currentSectionLines.Clear();
                     }
+
+                    currentSectionLines.Clear();
 
                     currentSection = matchSection.Groups[1].Value;
                 }

@@ -37,11 +37,11 @@ namespace Core.Inf
 
         private IInfDocument Load(string infName, IDriverBundle driverBundle)
         {
-            // A null bundle passes this check but then fails at driverBundle.Path below.
-            if (driverBundle.IsNotNull() && !driverBundle.IsExtracted)
+            // A null bundle counts as not extracted.
+            if (driverBundle.IsNull() || !driverBundle.IsExtracted)
             {
                 throw new SetupException(InternalErrorCode.Setup_DriverNotExtracted,
-                    $"Driver bundle {driverBundle.Name} was not extracted before loading inf {infName}");
+                    $"Driver bundle {driverBundle?.Name} was not extracted before loading inf {infName}");
             }
 
             // The bundle must already be extracted so that this path exists on disk.
