@@ -139,7 +139,8 @@ namespace SetupTSE
         {
             // e.Exception is typed Exception, so the general overload runs even for a
             // SetupException and the exit code becomes INSTALL_FAILURE; a prompt is requested only
-            // outside silent mode.
+            // outside silent mode. Marked handled so the process shuts down through OnExit.
+            e.Handled = true;
             HandleException(e.Exception, !_config.SilentMode);
         }
 

@@ -19,7 +19,7 @@ namespace SetupTSE.Main
         public static readonly DependencyProperty CloseDialogContentProperty = DependencyProperty.Register("CloseDialogContent", typeof(object),
             typeof(MainView), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty IsCloseButtonEnabledProperty = DependencyProperty.Register("IsCloseButtonEnabled", typeof(object),
+        public static readonly DependencyProperty IsCloseButtonEnabledProperty = DependencyProperty.Register("IsCloseButtonEnabled", typeof(bool),
             typeof(MainView), new PropertyMetadata(true));
 
         /// <summary>

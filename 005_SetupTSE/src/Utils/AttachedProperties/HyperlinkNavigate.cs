@@ -36,10 +36,12 @@ namespace SetupTSE.Utils.AttachedProperties
         {
             if (d is Hyperlink hl)
             {
+                hl.Click -= Hyperlink_Click;
                 hl.Click += Hyperlink_Click;
             }
             else if (d is Button btn)
             {
+                btn.Click -= Hyperlink_Click;
                 btn.Click += Hyperlink_Click;
             }
         }
