@@ -76,9 +76,13 @@ namespace Tools
 
             foreach (var p in properties)
             {
-                // A null property value throws here, and DecodeObjData then returns obj.ToString()
-                // for the whole object.
-                objData.Append("{" + p.Name + " : " + p.GetValue(obj).ToString() + "} ");
+                // An indexer has no single value to read, and a null value prints as "Null".
+                if (p.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+
+                objData.Append("{" + p.Name + " : " + (p.GetValue(obj)?.ToString() ?? "Null") + "} ");
             }
             return objData.ToString();
         }
