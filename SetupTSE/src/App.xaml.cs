@@ -93,7 +93,7 @@ namespace SetupTSE
                 Program.HandleExceptionToConsole(ex.HResult);
             }
 
-            SetErrorAndShoutdown(WindowsError.INSTALL_FAILURE);
+            SetErrorAndShutdown(WindowsError.INSTALL_FAILURE);
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace SetupTSE
                 Program.HandleExceptionToConsole((int)ex.InternalErrorCode);
             }
 
-            SetErrorAndShoutdown(windowsErrorCode);
+            SetErrorAndShutdown(windowsErrorCode);
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace SetupTSE
             window.Show();
         }
 
-        private void SetErrorAndShoutdown(WindowsError exitErrorCode)
+        private void SetErrorAndShutdown(WindowsError exitErrorCode)
         {
             SetErrorCode(exitErrorCode);
             Shutdown();

@@ -43,8 +43,8 @@ namespace Tools
                     // Names are expected as SetupTSE.License.<tag>.html, so the third
                     // dot-separated piece is the tag. For example, SetupTSE.License.de.html gives
                     // "de", and the untagged SetupTSE.License.html gives "html".
-                    var splited = resource.Split('.');
-                    result.Add(splited[2]);
+                    var nameParts = resource.Split('.');
+                    result.Add(nameParts[2]);
                 }
             }
             return result;
@@ -52,12 +52,12 @@ namespace Tools
 
         private async Task<string> GetLocalizedLicenseAsync()
         {
-            var languageTage = GetLicenseTagForCurrnetUILanguage();
-            var license = GetManifestLicenseName(languageTage);
+            var languageTag = GetLicenseTagForCurrentUILanguage();
+            var license = GetManifestLicenseName(languageTag);
             return await _embeddedResourceExtractor.ExtractToString(license);
         }
 
-        private string GetLicenseTagForCurrnetUILanguage()
+        private string GetLicenseTagForCurrentUILanguage()
         {
             var result = string.Empty;
             var availablePrefixes = GetSupportedPrefixes();

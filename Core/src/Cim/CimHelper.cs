@@ -65,9 +65,9 @@ namespace Core.Cim
 
         public Task<IEnumerable<CimInstance>> EnumeratePnPEntityAsync() => Task.Run(() => EnumeratePnPEntity());
 
-        public IEnumerable<CimInstance> EnumerablePnPSignedDrivers() => EnumerateCimInstances("Win32_PnPSignedDriver");
+        public IEnumerable<CimInstance> EnumeratePnPSignedDrivers() => EnumerateCimInstances("Win32_PnPSignedDriver");
 
-        public Task<IEnumerable<CimInstance>> EnumerablePnPSignedDriversAsync() => Task.Run(() => EnumerablePnPSignedDrivers());
+        public Task<IEnumerable<CimInstance>> EnumeratePnPSignedDriversAsync() => Task.Run(() => EnumeratePnPSignedDrivers());
 
         public Task<IEnumerable<CimInstance>> EnumerateRecoveryPartitionsAsync()
         {

@@ -48,7 +48,7 @@ namespace Core.Hardware
             _logger.Info($"Found {entities?.Count() ?? 0} entities");
 
             _logger.Info("Enumerating Win32_PnPSignedDrivers:");
-            IEnumerable<CimInstance> drivers = await _cimHelper.EnumerablePnPSignedDriversAsync();
+            IEnumerable<CimInstance> drivers = await _cimHelper.EnumeratePnPSignedDriversAsync();
             _logger.Info($"Found {drivers?.Count() ?? 0} drivers");
 
             _devices = await Task.Run(() => MapCimInstancesToDevices(entities, drivers));
@@ -138,7 +138,7 @@ namespace Core.Hardware
             _logger.Info($"Found {entities?.Count() ?? 0} entities");
 
             _logger.Info("Enumerating Win32_PnPSignedDrivers:");
-            IEnumerable<CimInstance> drivers = _cimHelper.EnumerablePnPSignedDrivers();
+            IEnumerable<CimInstance> drivers = _cimHelper.EnumeratePnPSignedDrivers();
             _logger.Info($"Found {drivers?.Count() ?? 0} drivers");
 
             _devices = MapCimInstancesToDevices(entities, drivers);

@@ -89,14 +89,14 @@ namespace Core.Inf
 
             // Only the first line of the Manufacturer section is used, so any further manufacturer
             // entries are ignored.
-            var manufaturerSectionLine = GetSection(infSections, ManufacturerSectionName)?.FirstOrDefault();
+            var manufacturerSectionLine = GetSection(infSections, ManufacturerSectionName)?.FirstOrDefault();
 
-            var modelsSectionName = ParseModelsSectionName(manufaturerSectionLine);
+            var modelsSectionName = ParseModelsSectionName(manufacturerSectionLine);
 
             // A missing Manufacturer section has already thrown in GetSection. A present but empty
             // section gives a null line, which ParseModelsSectionName rejects before this call
             // runs.
-            var targetOsVersion = ParseTargetVersion(manufaturerSectionLine);
+            var targetOsVersion = ParseTargetVersion(manufacturerSectionLine);
 
             // The models section name comes from the Manufacturer line, so this lookup has to run
             // after ParseModelsSectionName.
@@ -331,14 +331,14 @@ namespace Core.Inf
             return dict;
         }
 
-        private string ParseModelsSectionName(string manufaturerSectionLine)
+        private string ParseModelsSectionName(string manufacturerSectionLine)
         {
-            if (string.IsNullOrEmpty(manufaturerSectionLine))
+            if (string.IsNullOrEmpty(manufacturerSectionLine))
             {
-                throw new InfParserException(InternalErrorCode.InfParser_ManufacturerSectionLineNullOrEmpty, "Manufacturer section line is null or empty", new ArgumentNullException(nameof(manufaturerSectionLine)));
+                throw new InfParserException(InternalErrorCode.InfParser_ManufacturerSectionLineNullOrEmpty, "Manufacturer section line is null or empty", new ArgumentNullException(nameof(manufacturerSectionLine)));
             }
 
-            var modelSectionNameMatch = Regex.Match(manufaturerSectionLine,
+            var modelSectionNameMatch = Regex.Match(manufacturerSectionLine,
                 ModelsSectionNameRegexPattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             var sectionName = string.Empty;

@@ -13,9 +13,9 @@ namespace Interfaces.Core.Cim
 
         Task<IEnumerable<CimInstance>> EnumeratePnPEntityAsync();
 
-        IEnumerable<CimInstance> EnumerablePnPSignedDrivers();
+        IEnumerable<CimInstance> EnumeratePnPSignedDrivers();
 
-        Task<IEnumerable<CimInstance>> EnumerablePnPSignedDriversAsync();
+        Task<IEnumerable<CimInstance>> EnumeratePnPSignedDriversAsync();
 
         Task<IEnumerable<CimInstance>> EnumerateRecoveryPartitionsAsync();
 

@@ -1,5 +1,5 @@
 /*
- * Picks a DataTemplate by reading a string property, named by ViewMemeberPath, from the bound item
+ * Picks a DataTemplate by reading a string property, named by ViewMemberPath, from the bound item
  * and using that string as a resource key.
  */
 using System.Reflection;
@@ -11,11 +11,11 @@ namespace SetupTSE.Utils.Selectors
     // selects the template whose resource key is given by a property of the item
     public class ViewMemberPathSelector : DataTemplateSelector
     {
-        public string ViewMemeberPath { get; set; }
+        public string ViewMemberPath { get; set; }
         public ResourceDictionary Resources{ get; set; }
         /// <summary>
         /// Lookup order: the Resources dictionary set on the selector, then the container and its
-        /// logical parents, then application resources. Example: with ViewMemeberPath set to
+        /// logical parents, then application resources. Example: with ViewMemberPath set to
         /// ViewName and an item whose ViewName is SettingsView, the first scope holding a
         /// DataTemplate under SettingsView wins.
         /// </summary>
@@ -65,7 +65,7 @@ namespace SetupTSE.Utils.Selectors
         private string GetResourceName(object item)
         {
             System.Type type = item.GetType();
-            PropertyInfo prop = type.GetProperty(ViewMemeberPath);
+            PropertyInfo prop = type.GetProperty(ViewMemberPath);
 
             if (prop != null)
             {
