@@ -66,14 +66,14 @@ namespace Core
 
         private FileSecurity CreateAdminFileSecurity()
         {
-            FileSecurity directorySecurity = new FileSecurity();
+            FileSecurity fileSecurity = new FileSecurity();
 
             foreach (FileSystemAccessRule adminAccessRule in CreateAdminAccessRulesForFile())
             {
-                directorySecurity.AddAccessRule(adminAccessRule);
+                fileSecurity.AddAccessRule(adminAccessRule);
             }
 
-            return directorySecurity;
+            return fileSecurity;
         }
 
         public void Dispose()

@@ -56,10 +56,10 @@ namespace SetupTSE
 
             // Example: a 1920x1080 primary screen and a 600x400 form give X = 960 - 300 = 660 and
             // Y = 540 - 200 - 10 = 330.
-            var returnPoint = new Point(screenSize.Width / 2 - windowBounds.Width / 2, screenSize.Height / 2 - windowBounds.Height / 2 - WINDOW_MARGIN);
+            var windowPosition = new Point(screenSize.Width / 2 - windowBounds.Width / 2, screenSize.Height / 2 - windowBounds.Height / 2 - WINDOW_MARGIN);
 
             // Place the window slightly above the screen centre, at the image's size
-            SetWindowPos(_form.Handle, IntPtr.Zero, returnPoint.X, returnPoint.Y, imageWidth, imageHeight,
+            SetWindowPos(_form.Handle, IntPtr.Zero, windowPosition.X, windowPosition.Y, imageWidth, imageHeight,
                 SWP_NOZORDER | SWP_NOACTIVATE);
 
             _form.Show();
@@ -75,8 +75,8 @@ namespace SetupTSE
                 return;
             }
 
-            System.IO.Stream resFilestream = asm.GetManifestResourceStream(_resourceName);
-            _image = new Bitmap(resFilestream);
+            System.IO.Stream resourceStream = asm.GetManifestResourceStream(_resourceName);
+            _image = new Bitmap(resourceStream);
         }
 
         public void Close()

@@ -176,11 +176,11 @@ namespace Core.Cim
             const int reasonCodeOperatingSystemReconfig = 2;
             const int flagForcedReboot = 6; // EWX_REBOOT (0x2) | EWX_FORCE (0x4)
             // Timeout is given to Win32ShutdownTracker in seconds.
-            const int timeoutMs = 5;
+            const int timeoutSeconds = 5;
 
             var methodParam = new CimMethodParametersCollection
             {
-                CimMethodParameter.Create("Timeout", timeoutMs, CimType.UInt32, CimFlags.In),
+                CimMethodParameter.Create("Timeout", timeoutSeconds, CimType.UInt32, CimFlags.In),
                 CimMethodParameter.Create("Comment", "", CimType.String, CimFlags.In),
                 CimMethodParameter.Create("ReasonCode", reasonCodeOperatingSystemReconfig, CimType.UInt32, CimFlags.In),
                 CimMethodParameter.Create("Flags", flagForcedReboot, CimType.SInt32, CimFlags.In)

@@ -120,9 +120,9 @@ namespace Core.DowngradeGuard
             }
         }
 
-        public async Task<bool> IsAllowedAsync(Version installedVersion)
+        public async Task<bool> IsAllowedAsync(Version installingVersion)
         {
-            return await Task.Run(() => IsAllowed(installedVersion));
+            return await Task.Run(() => IsAllowed(installingVersion));
         }
     }
 }

@@ -176,13 +176,13 @@ namespace Core.Hardware
 
                 var name = entity.CimInstanceProperties.GetPropertyValueAs<string>("Name");
                 // SingleOrDefault throws if two signed-driver records share this DeviceID.
-                var driver = drivers?.SingleOrDefault(d => d.CimInstanceProperties.GetPropertyValueAs<string>("DeviceID") == deviceId);
-                IDriver device = null;
+                var signedDriver = drivers?.SingleOrDefault(d => d.CimInstanceProperties.GetPropertyValueAs<string>("DeviceID") == deviceId);
+                IDriver driver = null;
 
-                if (driver != null)
+                if (signedDriver != null)
                 {
-                    string driverVerStr = driver.CimInstanceProperties.GetPropertyValueAs<string>("DriverVersion");
-                    string driverProvider = driver.CimInstanceProperties.GetPropertyValueAs<string>("DriverProviderName");
+                    string driverVerStr = signedDriver.CimInstanceProperties.GetPropertyValueAs<string>("DriverVersion");
+                    string driverProvider = signedDriver.CimInstanceProperties.GetPropertyValueAs<string>("DriverProviderName");
                     // An unparseable version becomes 0.0 and is logged as a warning, so the device
                     // is still listed.
                     var success = System.Version.TryParse(driverVerStr, out var ver);
@@ -191,22 +191,22 @@ namespace Core.Hardware
                         _logger.Warn($"Unable to parse {name} version: {driverVerStr}");
                     }
 
-                    device = new Driver
+                    driver = new Driver
                     {
                         Version = success ? ver : new System.Version(),
                         DriverProviderName = driverProvider.IsNull() ? string.Empty : driverProvider,
                     };
                 }
 
-                var dev = new Device()
+                var device = new Device()
                 {
                     HardwareIds = hwids,
                     Name = name,
                     DeviceId = deviceId,
                     CompatibleIds = comids,
-                    Driver = device
+                    Driver = driver
                 };
-                devices.Add(dev);
+                devices.Add(device);
             }
 
             return devices;

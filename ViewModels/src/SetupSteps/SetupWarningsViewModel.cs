@@ -78,15 +78,15 @@ public class SetupWarningsViewModel : StepViewModelBase, ISetupStepViewModel
     /// Constructor for setup warnings view model
     /// </summary>
     /// <param name="router">Wizard router beeing source of steps</param>
-    /// <param name="errorResourceProvider">Error resource provider to be used for warning info display</param>
+    /// <param name="errorCodesHandler">Error codes handler to be used for warning info display</param>
     /// <param name="needReboot">Determines if setup warnings contains "need to restart" warning</param>
     /// <param name="warningCodes">List of warning codes to be displayed</param>
-    public SetupWarningsViewModel(IWizardRouter router, IErrorCodesHandler errorResourceProvider, bool needReboot, IEnumerable<InternalErrorCode> warningCodes)
+    public SetupWarningsViewModel(IWizardRouter router, IErrorCodesHandler errorCodesHandler, bool needReboot, IEnumerable<InternalErrorCode> warningCodes)
     {
         _router = router;
         // ToList copies the handler's result once into a private list, and Next then removes
         // entries from that list.
-        _warningDataTemplates = errorResourceProvider.GetFilteredWarningsDataTemplates(warningCodes).ToList();
+        _warningDataTemplates = errorCodesHandler.GetFilteredWarningsDataTemplates(warningCodes).ToList();
         _needReboot = needReboot;
         NextCommand = new RelayCommand(this.Next);
 

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace Interfaces.Core.DowngradeGuard
 {
     /// <summary>
-    /// Install records this setup's version, and IsAllowed compares an installed version with it.
+    /// Install records this setup's version, and IsAllowed compares an installing version with it.
     /// </summary>
     public interface IDowngradeGuard
     {
@@ -11,8 +11,8 @@ namespace Interfaces.Core.DowngradeGuard
 
         Task InstallAsync();
 
-        bool IsAllowed(System.Version installedVersion);
+        bool IsAllowed(System.Version installingVersion);
 
-        Task<bool> IsAllowedAsync(System.Version installedVersion);
+        Task<bool> IsAllowedAsync(System.Version installingVersion);
     }
 }
