@@ -11,7 +11,7 @@ namespace Core
     /// </summary>
     public class RebootPendingApi : IRebootPendingApi
     {
-        private const string guid = "AD2799A0-A502-4AD7-BF67-EC75A373AA82";
+        private const string RebootPendingAtomName = "AD2799A0-A502-4AD7-BF67-EC75A373AA82";
         private readonly IGlobalAtomApi _globalAtomApi;
         private readonly ILogger _logger;
 
@@ -32,7 +32,7 @@ namespace Core
                 }
                 else
                 {
-                    _globalAtomApi.DeleteAtom(guid);
+                    _globalAtomApi.DeleteAtom(RebootPendingAtomName);
                 }
             }
         }
@@ -41,7 +41,7 @@ namespace Core
         {
             try
             {
-                _globalAtomApi.SetAtom(guid);
+                _globalAtomApi.SetAtom(RebootPendingAtomName);
             }
             catch (Exception ex)
             {
@@ -54,7 +54,7 @@ namespace Core
         {
             try
             {
-                return _globalAtomApi.FindAtom(guid) != null;
+                return _globalAtomApi.FindAtom(RebootPendingAtomName) != null;
             }
             catch (Exception e)
             {

@@ -5,22 +5,22 @@ namespace Interfaces
     /// <summary>
     /// Asynchronous factories, with or without creation arguments.
     /// </summary>
-    public interface IFactoryAsync<Tobj>
+    public interface IFactoryAsync<TProduct>
     {
-        Task<Tobj> CreateAsync();
+        Task<TProduct> CreateAsync();
     }
 
-    public interface IFactoryAsync<Tobj, Yargs>
+    public interface IFactoryAsync<TProduct, TArgs>
     {
-        Task<Tobj> CreateAsync(Yargs args);
+        Task<TProduct> CreateAsync(TArgs args);
     }
 
     /// <summary>
     /// Covariant in the product and contravariant in the argument, so implementations can be
     /// assigned to wider types.
     /// </summary>
-    public interface IFactory<out Tobj, in Yargs>
+    public interface IFactory<out TProduct, in TArgs>
     {
-        Tobj Create(Yargs args);
+        TProduct Create(TArgs args);
     }
 }

@@ -147,9 +147,9 @@ namespace SetupTSE
         /// </summary>
         private static Assembly Resolve(object sender, ResolveEventArgs args)
         {
-            var m_oDomain = (AppDomain)sender;
+            var domain = (AppDomain)sender;
 
-            System.Collections.Generic.IEnumerable<Assembly> assemblies = m_oDomain.GetAssemblies().Where(a => a.FullName == args.Name);
+            System.Collections.Generic.IEnumerable<Assembly> assemblies = domain.GetAssemblies().Where(a => a.FullName == args.Name);
             if (assemblies.Any())
             {
                 return assemblies.FirstOrDefault();
@@ -159,7 +159,7 @@ namespace SetupTSE
 
             if (assemblyNameObject.Name == "SetupTSE.resources")
             {
-                return m_oDomain.GetAssemblies().FirstOrDefault();
+                return domain.GetAssemblies().FirstOrDefault();
             }
 
             var resourceName = assemblyNameObject.Name == "Localization.resources"
@@ -176,14 +176,14 @@ namespace SetupTSE
             }
             // A null stream means no resource has that name; returning null tells the runtime the
             // load failed.
-            using (global::System.IO.Stream resFilestream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+            using (global::System.IO.Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
             {
-                if (resFilestream != null)
+                if (resourceStream != null)
                 {
-                    var ba = new byte[resFilestream.Length];
-                    resFilestream.Read(ba, 0, ba.Length);
+                    var assemblyBytes = new byte[resourceStream.Length];
+                    resourceStream.Read(assemblyBytes, 0, assemblyBytes.Length);
 
-                    return Assembly.Load(ba);
+                    return Assembly.Load(assemblyBytes);
                 }
                 else
                 {

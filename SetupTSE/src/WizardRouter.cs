@@ -184,9 +184,9 @@ namespace SetupTSE
                     MoveToErrorStep(fatalErrors);
                 }
             }
-            catch (Exception mex)
+            catch (Exception ex)
             {
-                MoveToErrorStep(mex);
+                MoveToErrorStep(ex);
             }
         }
 

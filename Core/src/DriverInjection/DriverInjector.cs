@@ -240,7 +240,7 @@ namespace Core.DriverInjection
                         await Task.Run(() => _dismApi.CloseSession(session));
 
                         var unmountProgress = cumulatedProgress.GetStepProgress();
-                        void UnmountImageCallback(uint current, uint total, IntPtr ud)
+                        void UnmountImageCallback(uint current, uint total, IntPtr userData)
                         {
                             // With total 0 the division gives NaN or infinity, and the int cast of
                             // that is not a meaningful percentage.

@@ -16,7 +16,7 @@ namespace Core.DriverInjection
         private readonly CimInstance _instance;
         private readonly ILogger _logger;
 
-        private bool driveLetterToRemove;
+        private bool _driveLetterToRemove;
 
         public Partition(
             CimInstance instance,
@@ -31,13 +31,13 @@ namespace Core.DriverInjection
             _logger.ThrowOnNull(null);
             // When the helper reports a letter it had to assign, that letter is flagged for
             // removal in Dispose.
-            DriveLetter = _cimHelper.GetPartitionLetter(_instance, out driveLetterToRemove);
+            DriveLetter = _cimHelper.GetPartitionLetter(_instance, out _driveLetterToRemove);
             // Lower-cased because FromTypeGuid compares against lower-case GUID strings; a missing
             // GptType value, as on an MBR disk, maps to Other.
             var partitionTypeString = (_instance.CimInstanceProperties.GetPropertyValueAs<string>("GptType") ?? string.Empty).ToLower();
             this.PartitionType = PartitionTypeConverter.FromTypeGuid(partitionTypeString);
 
-            _logger.Info($"Partition drive letter: {DriveLetter} (to remove:{driveLetterToRemove})");
+            _logger.Info($"Partition drive letter: {DriveLetter} (to remove:{_driveLetterToRemove})");
         }
 
         public char DriveLetter { get; }
@@ -49,10 +49,10 @@ namespace Core.DriverInjection
         public void Dispose()
         {
             // A '\0' letter means none was assigned, so there is nothing to remove.
-            if (driveLetterToRemove && this.DriveLetter != '\0')
+            if (_driveLetterToRemove && this.DriveLetter != '\0')
             {
                 // Cleared first, so disposing again removes nothing twice.
-                driveLetterToRemove = false;
+                _driveLetterToRemove = false;
                 if (_cimHelper.RemoveDriveLetter(_instance, this.DriveLetter))
                 {
                     _logger.Info($"Driver letter: {DriveLetter} removed");

@@ -20,9 +20,9 @@ namespace SetupTSE.Main
 
         private void Minimize_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is Button button && button.DataContext is Window wind)
+            if (sender is Button button && button.DataContext is Window window)
             {
-                wind.WindowState = WindowState.Minimized;
+                window.WindowState = WindowState.Minimized;
             }
         }
 
@@ -33,18 +33,18 @@ namespace SetupTSE.Main
         /// </summary>
         private void Maximize_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is Button button && button.DataContext is Window wind)
+            if (sender is Button button && button.DataContext is Window window)
             {
-                WindowState currentState = wind.WindowState;
+                WindowState currentState = window.WindowState;
                 switch (currentState)
                 {
                     case WindowState.Normal:
-                        wind.WindowState = WindowState.Maximized;
+                        window.WindowState = WindowState.Maximized;
                         (button.Content as ContentControl).Template =
                             (ControlTemplate) Application.Current.TryFindResource("RestoreButtonContent");
                         break;
                     case WindowState.Maximized:
-                        wind.WindowState = WindowState.Normal;
+                        window.WindowState = WindowState.Normal;
                         (button.Content as ContentControl).Template =
                             (ControlTemplate) Application.Current.TryFindResource("MaximizeButtonContent");
                         break;
@@ -58,9 +58,9 @@ namespace SetupTSE.Main
         /// </summary>
         private void Grid_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (sender is FrameworkElement element && element.DataContext is Window wind)
+            if (sender is FrameworkElement element && element.DataContext is Window window)
             {
-                wind.DragMove();
+                window.DragMove();
             }
         }
         #endregion Button logic

@@ -22,9 +22,9 @@ namespace SetupTSE.Utils.AttachedProperties
         /// </summary>
         static ClipboardCopy Instance;
 
-        public ClipboardCopy(ILogger Logger)
+        public ClipboardCopy(ILogger logger)
         {
-            _logger = Logger;
+            _logger = logger;
             Instance = this;
         }
 
