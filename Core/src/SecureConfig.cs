@@ -73,7 +73,7 @@ namespace Core
                 // Container and object inheritance pass full control on to new children. The
                 // Translate call to the SID type yields the SID itself.
                 fileSystemAccessRules.Add(new FileSystemAccessRule(
-                    systemSecurityIdentifier.Translate(typeof(SecurityIdentifier)) as IdentityReference,
+                    systemSecurityIdentifier.Translate(typeof(SecurityIdentifier)),
                     FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                     PropagationFlags.None, AccessControlType.Allow));
             }
@@ -90,7 +90,7 @@ namespace Core
 
                 // Files cannot have children, so this rule carries no inheritance flags.
                 fileSystemAccessRules.Add(new FileSystemAccessRule(
-                    systemSecurityIdentifier.Translate(typeof(SecurityIdentifier)) as IdentityReference,
+                    systemSecurityIdentifier.Translate(typeof(SecurityIdentifier)),
                     FileSystemRights.FullControl,
                     AccessControlType.Allow));
             }

@@ -98,7 +98,6 @@ namespace SetupTSE
             builder.Register((c, p) =>
             {
                 var errorCodesHandler = c.Resolve<IErrorCodesHandler>();
-                var setupConfig = new SetupConfig();
                 var view = p.TypedAs<IMainViewModel>();
 
                 return new WizardRouter(errorCodesHandler, view.SwitchStep, view.InvokeApplicationClose);

@@ -190,8 +190,7 @@ namespace Core.DriverInjection
             // Root of the drive holding the Windows folder, e.g. C:\ giving
             // C:\Recovery\Windowsre\winre.wim.
             var rootPath = _fileSystem.Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows));
-            var fsPath = _fileSystem.Path.Combine(rootPath, WinReFilePath);
-            return fsPath;
+            return _fileSystem.Path.Combine(rootPath, WinReFilePath);
         }
 
         /// <summary>

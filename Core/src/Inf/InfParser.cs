@@ -73,8 +73,7 @@ namespace Core.Inf
 
         public IInfDocument Parse(string text, string filePath)
         {
-            // The IsNullOrWhiteSpace check alone covers null, empty and blank text.
-            if (string.IsNullOrEmpty(text) || string.IsNullOrWhiteSpace(text))
+            if (string.IsNullOrWhiteSpace(text))
             {
                 throw new InfParserException(InternalErrorCode.InfParser_TextToParseNullOrEmpty, "Text to parse is null or empty", new ArgumentNullException(nameof(text)));
             }
@@ -365,7 +364,7 @@ namespace Core.Inf
 
             if (split.Length > 2)
             {
-                return _targetOsVersionFactory($"{split[2].Trim()}");
+                return _targetOsVersionFactory(split[2].Trim());
             }
             // this is fallback
             // even though ntamd64...doesnt mean that target os version must be absent
