@@ -14,6 +14,7 @@ using System.Security.Permissions;
 using System.Windows;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
+using Interfaces.Core.SystemApi;
 using Localization.Languages;
 using SetupTSE.Main;
 
@@ -66,7 +67,7 @@ namespace SetupTSE
                     {
                         // createdNew is false when another process already holds the mutex name,
                         // so this instance exits before hooking resolution or showing any UI.
-                        return 1618;
+                        return (int)WindowsError.INSTALL_ALREADY_RUNNING;
                     }
 
                     // The handlers are attached before AppProxy is created, so loads that fail
@@ -84,7 +85,7 @@ namespace SetupTSE
                 // An exception escaping either pass ends here: its HResult goes into the prompt
                 // and the caller gets a fixed failure code.
                 HandleFatalExceptionWithPrompt(e.HResult);
-                return 1603;
+                return (int)WindowsError.INSTALL_FAILURE;
             }
         }
 

@@ -53,9 +53,9 @@ namespace Core.SystemApi
             {
                 int win32Error = Marshal.GetLastWin32Error();
 
-                // Error 2 means the atom is simply absent. This is the only failure that returns
-                // null instead of throwing.
-                if (win32Error == 2) //atom does not exist
+                // FILE_NOT_FOUND means the atom is simply absent. This is the only failure that
+                // returns null instead of throwing.
+                if (win32Error == (int)WindowsError.FILE_NOT_FOUND) //atom does not exist
                 {
                     _logger.Info($"Global atom not found {name}");
                     return null;

@@ -29,7 +29,7 @@ namespace Core.SystemApi
             // is already present.
             if (DiInstallDriver(IntPtr.Zero, path, forceOnDevice ? DIIRFLAG_FORCE_INF : 0, out needReboot))
             {
-                return 0;
+                return (int)WindowsError.SUCCESS;
             }
             else
             {
