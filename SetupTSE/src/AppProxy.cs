@@ -66,7 +66,7 @@ namespace SetupTSE
                 _logger = SetupLogger(_fileSystem.Path.Combine(UserFolderPath, DirectoryPath))
                     .GetCurrentClassLogger();
 
-                _logger.Info($"Start");
+                _logger.Info("Start");
                 _logger.Info($"Command: {string.Join(" ", Environment.GetCommandLineArgs())}");
                 _logger.Info($"InstallerVersion: {PackageVersions.InstallerVersion} KitVersion: {PackageVersions.KitVersion}");
 

@@ -150,11 +150,11 @@ namespace Core.DriverInjection
                         var partitionReImagePath = _fileSystem.Path.Combine($@"{partition.DriveLetter}:\", WinReFilePath);
                         // A fresh secure directory is created for each image so every mount starts
                         // from a protected, empty folder.
-                        using (var mountPath = _secureDirectoryCreator(_recoveryImageMountPath))
+                        using (var mountDirectory = _secureDirectoryCreator(_recoveryImageMountPath))
                         {
                             await InjectDriverToImageAsync(
                                 partitionReImagePath,
-                                mountPath.SecurePath,
+                                mountDirectory.SecurePath,
                                 driversPaths,
                                 cumulatedProgress.GetStepProgress());
                         }
@@ -170,11 +170,11 @@ namespace Core.DriverInjection
 
             if (imageInSystemDirectoryExists)
             {
-                using (var mountPath = _secureDirectoryCreator(_recoveryImageMountPath))
+                using (var mountDirectory = _secureDirectoryCreator(_recoveryImageMountPath))
                 {
                     await InjectDriverToImageAsync(
                         imageInSystemDirectoryPath,
-                        mountPath.SecurePath,
+                        mountDirectory.SecurePath,
                         driversPaths,
                         cumulatedProgress.GetStepProgress());
                 }
